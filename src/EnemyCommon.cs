@@ -1,0 +1,9 @@
+/*
+ * Uses the EnemyBase behaviour unchanged, with no overrides.
+ */
+using UnityEngine;
+
+public class EnemyCommon : EnemyBase
+{
+    
+}
