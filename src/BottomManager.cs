@@ -2,13 +2,6 @@ using Zalvinix.Common.Tween;
 using UnityEngine;
 using UnityEngine.UI;
 
-public enum bottomType {
-    tBag,
-    tTec,
-    tKno,
-    tEvent
-}
-
 public class BottomManager : MonoBehaviour
 {
     private bottomType mBottomType;

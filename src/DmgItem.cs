@@ -4,7 +4,6 @@
  */
 using UnityEngine;
 using UnityEngine.UI;
-using Zalvinix.Common.Extensions;
 using Zalvinix.Common.Tween;
 using Zalvinix.Common.Resource;
 

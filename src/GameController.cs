@@ -9,7 +9,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Zalvinix.SweetBall;
 using Zalvinix.Common.Resource;
-using Zalvinix.Common.Extensions;
 
 public class GameController : MonoBehaviour
 {

@@ -5,7 +5,6 @@
  */
 using UnityEngine;
 using UnityEngine.UI;
-using Zalvinix.Common.Extensions;
 
 public class HitColorEffect : MonoBehaviour
 {

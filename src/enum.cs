@@ -19,3 +19,8 @@ public enum enemyState
 	activity,
 	death
 }
+public enum battleResult
+{
+	none,
+	next
+}

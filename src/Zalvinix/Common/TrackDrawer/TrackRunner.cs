@@ -62,7 +62,7 @@ namespace Zalvinix.Common.TrackDrawer
 		/// Update skips all movement while this is negative.
 		/// </summary>
 		private int mCurrentSegmentIndex = -1;
-		private SegmentData mCurrentSegment = null;
+		private SegmentData mCurrentSegment;
 		
 		private Vector3 mPrevPosition = Vector3.zero;
 		/// <summary>
