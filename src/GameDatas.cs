@@ -1,6 +1,6 @@
 /*
  * Loads the question bank from StreamingAssets and serves random questions. Init starts an
- * asynchronous load of Datas/question.json through a coroutine. The text is split into separate
+ * asynchronous load of Datas/question.json and Datas/language.json through coroutines. The text is split into separate
  * JSON objects that fill a dictionary keyed by id, and onInited runs once the load is done.
  * GetQuestionRandom and GetLanguage read those dictionaries, so they belong after onInited.
  */
@@ -82,6 +82,8 @@ public class GameDatas
         ++count;
        Debug.Log( " -------------- init  ");
         InitJson<QuestionData>("question.json", mQuestionData, action);
+        ++count;
+        InitJson<LanguageMeta>("language.json", mLanguageDatas, action);
         action();
     }
 
@@ -91,9 +93,9 @@ public class GameDatas
     /// <returns></returns>
     public QuestionData GetQuestionRandom()
     {
-        // Integer Random.Range excludes its upper bound, so with 5 questions ids 1 to 4 are drawn;
+        // Integer Random.Range excludes its upper bound, so Count + 1 draws ids 1 to 5 of 5 questions;
         // the lookup expects those ids to exist as keys.
-        int index = Random.Range(1, mQuestionData.Count);
+        int index = Random.Range(1, mQuestionData.Count + 1);
         return mQuestionData[index];
     }
 

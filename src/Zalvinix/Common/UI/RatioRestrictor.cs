@@ -69,6 +69,19 @@ namespace Zalvinix.Common.UI
                 mPrevResolution = _scaler.referenceResolution;
             }
         }
+        private void Update()
+        {
+            var _canvas = GetRootCanvas();
+            var _scaler = GetRootCanvasScaler();
+            Changed = _canvas != null && _scaler != null
+                && (_canvas.pixelRect != mPrevPixelRect || _scaler.referenceResolution != mPrevResolution);
+            if (Changed)
+            {
+                Refresh();
+                mPrevPixelRect = _canvas.pixelRect;
+                mPrevResolution = _scaler.referenceResolution;
+            }
+        }
         private void Refresh()
         {
             var _minRatio = GetRatio(m_MinRatio);
