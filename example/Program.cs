@@ -3,8 +3,8 @@
  * command line), runs frames and reads commands from stdin, one a line, until end of input or
  * until the game quits:
  *   wait S       run S seconds of frames
- *   click NAME   click the visible button on the object called NAME
- *   drag A B     drag the bag item in slot A onto slot B
+ *   click NAME   click the visible button on the object called NAME, then run a frame
+ *   drag A B     drag the bag item in slot A onto slot B, then run a frame
  *   key Escape   press a key for one frame
  *   show         print every visible text
  */
@@ -41,9 +41,11 @@ public static class Program
                 return;
             case "click":
                 Click(words[1]);
+                EngineHost.Frame();
                 return;
             case "drag":
                 Drag(int.Parse(words[1]), int.Parse(words[2]));
+                EngineHost.Frame();
                 return;
             case "key":
                 EngineHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1]));

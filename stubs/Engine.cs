@@ -292,7 +292,7 @@ namespace UnityEngine
                 foreach (var f in type.GetFields(flags))
                 {
                     bool serialized = f.IsPublic || f.IsDefined(typeof(SerializeField));
-                    if (serialized && !f.IsInitOnly && !f.IsNotSerialized && !typeof(Delegate).IsAssignableFrom(f.FieldType))
+                    if (serialized && !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute)) && !typeof(Delegate).IsAssignableFrom(f.FieldType))
                     {
                         f.SetValue(dst, CopyValue(f.GetValue(src), map));
                     }

@@ -1,0 +1,230 @@
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The game's jobs, from the first scene on, through the example host.</summary>
+public class GameFlowTests : GameTest
+{
+    static void Save(long money, int dungeon, int knoLevel = 1, long nextSalaryTime = 0)
+    {
+        var data = new DataManager.GameFileData
+        {
+            mMoney = money, mDungLevel = dungeon, mNextSalaryTime = nextSalaryTime,
+            mBagsLevel = Enumerable.Repeat(0, 16).ToList(), mSalary = new List<long>(),
+            mKData = new DataManager.KnoFileData { mKnoLevel = knoLevel },
+            mTData = new DataManager.TecFileData { mFrameLevel = 1, mAutoLevel = 1, mCostLevel = 1 },
+        };
+        PlayerPrefs.SetString("saveData", JsonUtility.ToJson(data, true));
+    }
+
+    [Fact]
+    public void Boot_ReadsTheSave_SetsUpSound_LoadsQuestions_ThenOpensTheMenu()
+    {
+        Save(4321, 3);
+        Start("LoadGame");
+        Type("wait 0.5");
+        Assert.Equal(4321, Money());
+        Assert.Equal(3, DataManager.instance.GetDungLevel());
+        Assert.NotNull(GameDatas.instance.GetQuestionRandom());
+        Assert.NotNull(Get<MenuManager>());
+        Assert.Contains("[AudioSource] Play rest volume 1 loop", Log.ToString());
+    }
+
+    [Fact]
+    public void Menu_Start_HidesTheButton_TypesTheIntroOnce_ThenLoadsBattle()
+    {
+        Start("LoadGame");
+        Type("wait 0.5\nclick BtnStart\nwait 1.5");
+        Assert.Null(Find("BtnStart"));
+        string typed = Text("TxtIntro");
+        Assert.InRange(typed.Length, 1, 10);
+        Type("wait 3");
+        Assert.True(Text("TxtIntro").Length > typed.Length);
+        Type("wait 5");
+        Assert.NotNull(Get<GameController>());
+        Assert.Equal(1, PlayerPrefs.GetInt("_type_desc"));
+    }
+
+    [Fact]
+    public void BattleEntry_ShowsTexts_AndTheTutorialOnFirstPlay_ThenStartsTheDungeon()
+    {
+        PlayerPrefs.SetInt("_type_desc", 1);
+        Start("LoadGame");
+        Type("wait 0.5\nclick BtnStart\nwait 1");
+        Assert.Contains("[Android] ShowBanner(", Log.ToString());
+        Assert.Contains("Play battle_music", Log.ToString());
+        Assert.Equal(new[] { "1000", "第1关", "1级" }, new[] { Text("TxtMoney"), Text("TxtDung"), Text("TxtAjax") });
+        Assert.NotNull(Find("TuPart1"));
+        Assert.Null(Find("BtnTuOk"));
+        Type("wait 2\nclick BtnTuOk");
+        Assert.NotNull(Find("TuPart2"));
+        Assert.Null(Find("BtnTuOk"));
+        Assert.DoesNotContain("StartLevel", Log.ToString());
+        Type("wait 2\nclick BtnTuOk");
+        Assert.Null(Find("TuPanel"));
+        Assert.Contains("[Umeng] StartLevel 1", Log.ToString());
+        Assert.Equal(1, PlayerPrefs.GetInt("_frame_tu"));
+    }
+
+    [Fact]
+    public void Dungeon_FiveKillsWin_PayEachKill_ThenTheNextDungeonStarts()
+    {
+        ToBattle();
+        Type("wait 1");
+        Assert.NotNull(Find("ObjStart"));
+        Type("wait 2");
+        Assert.Null(Find("ObjStart"));
+        Assert.Contains("PlayOneShot battle_start", Log.ToString());
+        Assert.NotNull(Get<EnemyBase>());
+        for (int i = 0; i < 60 && !Log.ToString().Contains("FinishLevel"); i++) { Type("wait 1"); }
+        Assert.Contains("[Umeng] FinishLevel 1", Log.ToString());
+        Assert.NotNull(Find("ObjSuccess"));
+        Assert.Equal(1000 + 5 * DataManager.instance.GetDropMoneyByLevel(1), Money());
+        Assert.Equal(5, Log.ToString().Split("PlayOneShot die_").Length - Log.ToString().Split("PlayOneShot die_white").Length);
+        Type("wait 3.1");
+        Assert.Null(Find("ObjSuccess"));
+        Assert.Equal("第2关", Text("TxtDung"));
+    }
+
+    [Fact]
+    public void Dungeon_AStrongEnemyIsHurtAndFlashes_AndItsInfectionTimerLoses()
+    {
+        Save(1000, 50);
+        ToBattle();
+        Type("wait 2.5");
+        var enemy = Get<EnemyBase>();
+        var blood = enemy.transform.GetChild(1).GetComponent<ProgressBar>();
+        var body = enemy.transform.GetChild(0).GetComponent<UnityEngine.UI.Image>();
+        Assert.Equal(1f, blood.value);
+        for (int i = 0; i < 100 && blood.value == 1f; i++) { EngineHost.Frame(); }
+        Assert.InRange(blood.value, 0.9f, 0.99f);
+        Assert.Equal(0.6f, body.color.a);
+        Assert.Contains("PlayOneShot die_white", Log.ToString());
+        Type("wait 0.3");
+        Assert.Equal(1f, body.color.a);
+        Type("wait 16");
+        Assert.Contains("[Umeng] FailLevel 50", Log.ToString());
+        Assert.NotNull(Find("ObjLose"));
+        Assert.Contains("PlayOneShot lose", Log.ToString());
+    }
+
+    [Fact]
+    public void Buy_PutsAFrameInTheFirstEmptySlot_ForItsCost_UntilTheBagIsFull()
+    {
+        ToBattle();
+        Type("click BtnCreate");
+        Assert.Equal(1, Slot(0).itemLevel);
+        Assert.Equal("1级", Slot(0).GetComponentInChildren<UnityEngine.UI.Text>().text);
+        Assert.Equal(1000 - 20, Money());
+        Assert.Equal("980", Text("TxtMoney"));
+        for (int i = 1; i < 16; i++) { Type("click BtnCreate"); }
+        Assert.All(Enumerable.Range(0, 16), i => Assert.Equal(1, Slot(i).itemLevel));
+        Type("click BtnCreate");
+        Assert.Equal(1000 - 16 * 20, Money());
+        Assert.Equal("背包已满！", Text("Toast"));
+    }
+
+    [Fact]
+    public void Toast_ShortMoneyShowsForItsTime_ThenGoes()
+    {
+        ToBattle();
+        DataManager.instance.UseMoney(Money() - 10);
+        Type("click BtnCreate");
+        Assert.Equal(0, Slot(0).itemLevel);
+        Assert.Equal("哇，钱不够了！", Text("Toast"));
+        Type("wait 1.1");
+        Assert.Equal("哇，钱不够了！", Text("Toast"));
+        Type("wait 0.2");
+        Assert.Null(Find("Toast"));
+    }
+
+    [Fact]
+    public void Drag_MergesTheSameLevel_MovesToAnEmptySlot_SwapsOtherLevels()
+    {
+        ToBattle();
+        Type("click BtnCreate\nclick BtnCreate\nclick BtnCreate\ndrag 1 0\nwait 0.5");
+        Assert.Equal(new[] { 2, 0, 1 }, new[] { Slot(0).itemLevel, Slot(1).itemLevel, Slot(2).itemLevel });
+        Assert.Equal("2级", Text("TxtAjax"));
+        Type("drag 2 5");
+        Assert.Equal(new[] { 0, 1 }, new[] { Slot(2).itemLevel, Slot(5).itemLevel });
+        Type("drag 5 0");
+        Assert.Equal(new[] { 1, 2 }, new[] { Slot(0).itemLevel, Slot(5).itemLevel });
+        Assert.Equal(new List<int> { 1, 0, 0, 0, 0, 2 }, DataManager.instance.GetBagsList().Take(6).ToList());
+    }
+
+    [Fact]
+    public void Auto_AsksToConfirm_PlaysAVideo_ThenBuysAndMergesWithACountdown()
+    {
+        ToBattle();
+        Type("click BtnAuto\nwait 0.3");
+        Assert.Equal("自动购买合成，时间<color=#ff0000>70</color>秒", Text("TxtAutoDesc"));
+        Type("click BtnAutoCancel\nwait 0.3");
+        Assert.Null(Find("AutoPopup"));
+        Type("click BtnAuto\nwait 0.3\nclick BtnAutoConfirm");
+        Assert.Contains("[Android] ShowVideo(", Log.ToString());
+        Type("wait 0.1");
+        Assert.Contains("[Umeng] Event 10002", Log.ToString());
+        Type("wait 1.5");
+        Assert.Null(Find("AutoPopup"));
+        Assert.Equal("69s", Text("TxtAutoTime"));
+        Assert.True(DataManager.instance.GetBagsList().Any(level => level > 1));
+        Type("click BtnAuto");
+        Assert.Equal("正在全自动", Text("Toast"));
+        Type("wait 70");
+        Assert.Equal("0s", Text("TxtAutoTime"));
+        Type("click BtnAuto\nwait 0.3");
+        Assert.NotNull(Find("BtnAutoConfirm"));
+    }
+
+    [Fact]
+    public void Salary_PaysAnEntryAnHour_ClaimedOnceOrMultipliedAfterAVideo()
+    {
+        ToBattle();
+        Type("click BtnSalary");
+        Assert.Equal("您当前还没有工资", Text("Toast"));
+
+        EngineHost.Reset();
+        Scenes.Register();
+        Save(1000, 1, 2, System.DateTime.Parse(System.DateTime.Now.ToString()).Subtract(new System.DateTime(1970, 1, 1)).Ticks / 10000000 - 9000);
+        ToBattle();
+        Assert.Equal(new List<long> { 390, 390, 390 }, DataManager.instance.GetSalaryList());
+        Assert.Equal("1K", Text("TxtSalary"));
+        Type("click BtnSalary\nwait 0.3");
+        Assert.Equal("1K(3小时)", Text("TxtSalaryValue"));
+        Assert.Equal("8倍领取", Text("TxtSalaryMult"));
+        Type("click BtnSalaryCancel\nwait 0.3");
+        Assert.Null(Find("SalaryPopup"));
+        int money = Money();
+        Type("click BtnSalary\nwait 0.3\nclick BtnAward\nwait 0.3");
+        Assert.Equal(money + 1170, Money());
+        Assert.Equal("0", Text("TxtSalary"));
+        Assert.Null(Find("SalaryPopup"));
+
+        DataManager.instance.AddSalary();
+        Type("click BtnSalary\nwait 0.3\nclick BtnMultAward\nwait 0.5");
+        Assert.Equal(money + 1170 + 10 * 390, Money());
+        Assert.Empty(DataManager.instance.GetSalaryList());
+    }
+
+    [Fact]
+    public void Tech_UpgradesCostMoney_AndRaiseFrameAutoAndCostLevels()
+    {
+        ToBattle();
+        Type("click BtnCreate\nclick BtnCreate\nclick BtnTabTec\nclick BtnSkill3Up");
+        Assert.Equal(960 - 200, Money());
+        Assert.Equal("Lv.2", Text("TxtSkill3Lv"));
+        Assert.Equal("19", RawText("TxtBuyCost"));
+        Type("click BtnSkill1Up");
+        Assert.Equal(760 - 30, Money());
+        Assert.Equal("Lv.2", Text("TxtSkill1Lv"));
+        Assert.Equal(new[] { 2, 2 }, new[] { Slot(0).itemLevel, Slot(1).itemLevel });
+        Assert.Equal(29, DataManager.instance.GetBuyCostByLevel(2));
+        Type("click BtnSkill2Up");
+        Assert.Equal(730 - 150, Money());
+        Assert.Equal("Lv.2", Text("TxtSkill2Lv"));
+        Assert.Equal(72, DataManager.instance.GetCurAutoTime());
+    }
+}
