@@ -227,4 +227,133 @@ public class GameFlowTests : GameTest
         Assert.Equal("Lv.2", Text("TxtSkill2Lv"));
         Assert.Equal(72, DataManager.instance.GetCurAutoTime());
     }
+
+    [Fact]
+    public void Knowledge_LearnAddsExperience_LevelsRaiseDamageAndSalary_ThenRestUntilTheNextLearn()
+    {
+        ToBattle();
+        Type("click BtnTabKno");
+        Assert.Equal("本次学习将增加50知识", Text("TxtTip"));
+        Type("click BtnLearn");
+        Assert.Equal("获得50知识", Text("Toast"));
+        Assert.Equal("50/100", Text("TxtExpValue"));
+        Assert.Null(Find("BtnLearn"));
+        Assert.Equal("休息时间还有:361秒", Text("TxtRest"));
+        Type("wait 2");
+        Assert.Equal("休息时间还有:359秒", Text("TxtRest"));
+        DataManager.instance.AddKnoExp(60);
+        Type("click BtnTabBag\nclick BtnTabKno");
+        Assert.Equal(new[] { "2", "10/200", "4%", "390/小时" }, new[] { Text("TxtKnoLv"), Text("TxtExpValue"), Text("TxtDmg"), Text("TxtKnoSalary") });
+        Assert.Equal(96 + 4, DataManager.instance.GetAjaxDmg());
+    }
+
+    [Fact]
+    public void Events_FindSearches_ThenAQuizOrAnEventRewards()
+    {
+        var bank = new Dictionary<int, QuestionData>();
+        GameDatas.ReadFromString(File.ReadAllText(Application.streamingAssetsPath + "/Datas/question.json"), bank);
+        ToBattle();
+        Type("click BtnTabEvent\nclick BtnFind");
+        Assert.NotNull(Find("ObjTip"));
+        Assert.Null(Find("BtnFind"));
+        Assert.Contains("[Umeng] Event 10001", Log.ToString());
+        bool right = false, wrong = false, eventSeen = false;
+        for (int i = 0; i < 30 && !(right && wrong && eventSeen); i++)
+        {
+            if (i > 0) { Type("click BtnFind"); }
+            Type("wait 5.1");
+            Assert.Null(Find("ObjTip"));
+            int money = Money();
+            long knowledge = DataManager.instance.GetGameKnoData().curExp;
+            if (Find("TxtAnswerDesc") != null)
+            {
+                var question = bank.Values.First(q => q.title == Text("TxtAnswerDesc"));
+                string answer = new[] { question.select1, question.select2, question.select3, question.select4 }[question.answer - 1];
+                int index = Enumerable.Range(1, 4).First(n => Text("TxtAnswer" + n) == answer);
+                if (!right)
+                {
+                    Type("click BtnAnswer" + index);
+                    Assert.Equal("棒棒棒，回答正确！", Text("Toast"));
+                    Assert.True(Money() > money);
+                    right = true;
+                }
+                else
+                {
+                    Type("click BtnAnswer" + (index % 4 + 1));
+                    Assert.Equal("回答错误喽！", Text("Toast"));
+                    Assert.Contains("[Android] ShowInsert(", Log.ToString());
+                    wrong = true;
+                }
+                Type("wait 0.3");
+                Assert.Null(Find("TxtAnswerDesc"));
+            }
+            else
+            {
+                string kind = Text("TxtEvent1");
+                Assert.Contains(kind, new[] { "一本古书", "群众献爱心", "无字天书" });
+                Type("click BtnEventOk\nwait 0.3");
+                Assert.Null(Find("TxtEvent1"));
+                Assert.True(kind == "群众献爱心" ? Money() > money : DataManager.instance.GetGameKnoData().curExp > knowledge);
+                eventSeen = true;
+            }
+            Assert.NotNull(Find("BtnFind"));
+        }
+        Assert.True(right && wrong && eventSeen);
+    }
+
+    [Fact]
+    public void Tabs_SwitchBetweenTheBagTechKnowledgeAndEventPanels()
+    {
+        ToBattle();
+        var panels = new[] { "BagPanel", "TecPanel", "KnoPanel", "EventPanel" };
+        var marks = new[] { "BagSelected", "TecSelected", "KnoSelected", "EveSelected" };
+        var tabs = new[] { "BtnTabBag", "BtnTabTec", "BtnTabKno", "BtnTabEvent" };
+        foreach (int shown in new[] { 0, 1, 2, 3, 0, 2 })
+        {
+            Type("click " + tabs[shown]);
+            for (int i = 0; i < 4; i++)
+            {
+                Assert.Equal(i == shown, Find(panels[i]) != null);
+                Assert.Equal(i == shown, Find(marks[i]) != null);
+            }
+        }
+    }
+
+    [Fact]
+    public void Progress_SurvivesARestart()
+    {
+        ToBattle();
+        Type("click BtnCreate\nclick BtnCreate\ndrag 1 0\nwait 0.5\nclick BtnTabTec\nclick BtnSkill2Up");
+        int money = Money();
+        EngineHost.Reset();
+        Scenes.Register();
+        ToBattle();
+        Assert.Equal(money, Money());
+        Assert.Equal(new[] { 2, 0 }, new[] { Slot(0).itemLevel, Slot(1).itemLevel });
+        Assert.Equal(2, DataManager.instance.GetGameTecData().autoLevel);
+        Assert.Equal("2级", Text("TxtAjax"));
+    }
+
+    [Fact]
+    public void Quit_EscapeAsksTheSdk_WhichAnswersUnityQuit_AndTheGameEnds()
+    {
+        var start = new ProcessStartInfo("dotnet", "Example.dll")
+        {
+            WorkingDirectory = System.AppContext.BaseDirectory,
+            RedirectStandardInput = true,
+            RedirectStandardOutput = true,
+        };
+        start.Environment["UNITY_PLAYERPREFS"] = Path.Combine(Path.GetTempPath(), "quit-" + System.Guid.NewGuid().ToString("N") + ".json");
+        using (var process = Process.Start(start))
+        {
+            process.StandardInput.Write("wait 1\nkey Escape\nwait 1\nshow\n");
+            process.StandardInput.Close();
+            string output = process.StandardOutput.ReadToEnd();
+            process.WaitForExit();
+            Assert.Contains("[Android] sdkQuit()", output);
+            Assert.Contains("[Application] Quit", output);
+            Assert.DoesNotContain("> show", output);
+            File.Delete(start.Environment["UNITY_PLAYERPREFS"]);
+        }
+    }
 }
