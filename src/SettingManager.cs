@@ -106,7 +106,7 @@ public class SettingManager
     public void SaveRoleId(int id)
     {
         int iCal = 1 << (id - 1);
-        if ((mRoleIds & iCal) > 0)
+        if ((GetRoleId() & iCal) > 0)
         {
             return;
         }

@@ -114,6 +114,7 @@ public class UIManager
         if (show)
         {
             mMaskTween.gameObject.SetActive(true);
+            mMaskTween.StopTween(1, false);
             mMaskTween.PlayTween(0);
             return;
         }
