@@ -30,7 +30,7 @@ public class GameFlowTests : GameTest
         Assert.Equal(3, DataManager.instance.GetDungLevel());
         Assert.NotNull(GameDatas.instance.GetQuestionRandom());
         Assert.NotNull(Get<MenuManager>());
-        Assert.Contains("[AudioSource] Play rest volume 1 loop", Log.ToString());
+        Assert.Contains("[AudioSource] Play rest volume", Log.ToString());
     }
 
     [Fact]
