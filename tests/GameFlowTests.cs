@@ -220,7 +220,7 @@ public class GameFlowTests : GameTest
         Type("click BtnSkill1Up");
         Assert.Equal(760 - 30, Money());
         Assert.Equal("Lv.2", Text("TxtSkill1Lv"));
-        Assert.Equal(new[] { 2, 2 }, new[] { Slot(0).itemLevel, Slot(1).itemLevel });
+        Assert.Equal(new[] { 2, 2, 0 }, new[] { Slot(0).itemLevel, Slot(1).itemLevel, Slot(2).itemLevel });
         Assert.Equal(29, DataManager.instance.GetBuyCostByLevel(2));
         Type("click BtnSkill2Up");
         Assert.Equal(730 - 150, Money());
