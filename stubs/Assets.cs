@@ -77,7 +77,7 @@ namespace UnityEngine
         }
 
         public string text { get; private set; }
-        public bool isDone { get { return EngineHost.sFrame > mFrame; } }
+        internal bool isDone { get { return EngineHost.sFrame > mFrame; } }
     }
 
     public class Sprite : Object { }
@@ -91,15 +91,13 @@ namespace UnityEngine
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool isPlaying { get; private set; }
 
         public void Play()
         {
-            isPlaying = true;
             Console.WriteLine("[AudioSource] Play {0} volume {1}{2}", clip?.name, volume, loop ? " loop" : "");
         }
 
-        public void Stop() { isPlaying = false; }
+        public void Stop() { }
 
         public void PlayOneShot(AudioClip clip, float volumeScale)
         {

@@ -504,7 +504,7 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         internal int mFrame = EngineHost.sFrame;
-        public bool isDone { get { return EngineHost.sFrame > mFrame; } }
+        internal bool isDone { get { return EngineHost.sFrame > mFrame; } }
     }
 
     public static class Time

@@ -40,8 +40,6 @@ namespace UnityEngine
 
         public override int GetHashCode() { return mId; }
 
-        public override string ToString() { return name; }
-
         public static T Instantiate<T>(T original) where T : Object
         {
             if (original is GameObject go)
@@ -170,7 +168,7 @@ namespace UnityEngine
             return null;
         }
 
-        public void SendMessage(string methodName, object value)
+        internal void SendMessage(string methodName, object value)
         {
             foreach (var c in mComponents.ToArray())
             {
@@ -197,7 +195,7 @@ namespace UnityEngine
     {
         [SerializeField] bool mEnabled = true;
 
-        public bool enabled
+        internal bool enabled
         {
             get { return mEnabled; }
             set
@@ -234,7 +232,6 @@ namespace UnityEngine
 
         internal Transform root { get { return mParent == null ? this : mParent.root; } }
 
-        public int childCount { get { return mChildren.Count; } }
         public Transform GetChild(int index) { return mChildren[index]; }
 
         Vector3 lossyScale

@@ -11,8 +11,8 @@ namespace Zalvinix.Common.Tween
         public T from { get; private set; }
         public T to { get; private set; }
         public T value { get; private set; }
-        public ePropTweenState state { get; private set; }
-        public eLoopType loopType { get; private set; }
+        private ePropTweenState mState;
+        private eLoopType mLoopType;
 
         private float mDuration;
         private float mSpeed;
@@ -37,15 +37,15 @@ namespace Zalvinix.Common.Tween
             this.from = from;
             this.to = to;
             this.value = from;
-            this.loopType = loop;
-            this.state = state;
+            mLoopType = loop;
+            mState = state;
             mTime = 0f;
             mBackward = false;
         }
 
         public override eUpdateReturn Update(float deltaTime)
         {
-            if (state == ePropTweenState.FixedDuration)
+            if (mState == ePropTweenState.FixedDuration)
             {
                 mTime += deltaTime;
                 while (mTime >= mDuration)
@@ -59,7 +59,7 @@ namespace Zalvinix.Common.Tween
                 value = mBackward ? Lerp(to, from, mTime / mDuration) : Lerp(from, to, mTime / mDuration);
                 return eUpdateReturn.Update;
             }
-            if (state == ePropTweenState.SpeedControl)
+            if (mState == ePropTweenState.SpeedControl)
             {
                 T val;
                 bool arrived = SpeedEnvaluate(value, mBackward ? from : to, mSpeed * deltaTime, out val);
@@ -78,7 +78,7 @@ namespace Zalvinix.Common.Tween
         /// </summary>
         private bool EndLeg()
         {
-            switch (loopType)
+            switch (mLoopType)
             {
                 case eLoopType.Back:
                     if (!mBackward)
@@ -97,7 +97,7 @@ namespace Zalvinix.Common.Tween
                     return false;
             }
             value = mBackward ? from : to;
-            state = ePropTweenState.None;
+            mState = ePropTweenState.None;
             return true;
         }
 

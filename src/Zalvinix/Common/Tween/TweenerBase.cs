@@ -21,8 +21,7 @@ namespace Zalvinix.Common.Tween
         private Action mOnFinished;
         private GameUpdater.UpdateDelegate mOnUpdate;
 
-        public TTween tween { get { return mTween; } }
-        public bool isPlaying { get; private set; }
+        private bool mPlaying;
 
         public static TSelf Get()
         {
@@ -46,7 +45,7 @@ namespace Zalvinix.Common.Tween
                 mOnUpdate = OnUpdate;
             }
             GameUpdater.Add(mOnUpdate);
-            isPlaying = true;
+            mPlaying = true;
         }
 
         /// <summary>
@@ -59,7 +58,7 @@ namespace Zalvinix.Common.Tween
 
         public void Stop()
         {
-            if (isPlaying)
+            if (mPlaying)
             {
                 Release();
             }
@@ -74,7 +73,7 @@ namespace Zalvinix.Common.Tween
             {
                 GameUpdater.Remove(mOnUpdate);
             }
-            isPlaying = false;
+            mPlaying = false;
             mOnFinished = null;
             OnClear();
             s_Pool.Push((TSelf)this);
