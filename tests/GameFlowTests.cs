@@ -94,8 +94,13 @@ public class GameFlowTests : GameTest
     {
         Save(1000, 50);
         ToBattle();
-        Type("wait 2.5");
+        for (int i = 0; i < 150 && Get<EnemyBase>() == null; i++) { EngineHost.Frame(); }
         var enemy = Get<EnemyBase>();
+        Assert.Equal(battleState.enemyShow, GameController.instance.curBarState);
+        Assert.Null(Find("BarBlood"));
+        Type("wait 0.9");
+        Assert.Equal(battleState.battle, GameController.instance.curBarState);
+        Assert.NotNull(Find("BarBlood"));
         var blood = enemy.transform.GetChild(1).GetComponent<ProgressBar>();
         var body = enemy.transform.GetChild(0).GetComponent<UnityEngine.UI.Image>();
         Assert.Equal(1f, blood.value);
