@@ -27,10 +27,8 @@ public class BattleMenu : MonoBehaviour {
             _objSuccess.SetActive(false);
             _objLose.SetActive(false);
 
+            // SetDungComplete has already raised the level after a win.
             int lv = DataManager.instance.GetDungLevel();
-            if (mFinished) {
-                ++lv;
-            }
 
             GameController.instance.EnterDung(lv);
         }

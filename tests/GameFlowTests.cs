@@ -87,6 +87,7 @@ public class GameFlowTests : GameTest
         Type("wait 3.1");
         Assert.Null(Find("ObjSuccess"));
         Assert.Equal("第2关", Text("TxtDung"));
+        Assert.Contains("[Umeng] StartLevel 2", Log.ToString());
     }
 
     [Fact]
@@ -175,7 +176,7 @@ public class GameFlowTests : GameTest
         Type("wait 1.5");
         Assert.Null(Find("AutoPopup"));
         Assert.Equal("69s", Text("TxtAutoTime"));
-        Assert.True(DataManager.instance.GetBagsList().Any(level => level > 1));
+        Assert.Contains(DataManager.instance.GetBagsList(), level => level > 1);
         Type("click BtnAuto");
         Assert.Equal("正在全自动", Text("Toast"));
         Type("wait 70");

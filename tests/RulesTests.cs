@@ -95,7 +95,7 @@ public class RulesTests : GameTest
 
     class Holder : INumericHolder
     {
-        public event OnValueChangedDelegate onValueChange;
+        public event OnValueChangedDelegate onValueChange { add { } remove { } }
         [NumericVariable("name")] public string name { get; set; }
         [NumericVariable("speed")] public float speed { get; set; } = 2f;
     }
