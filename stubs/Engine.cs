@@ -191,10 +191,15 @@ namespace UnityEngine
             foreach (var child in go.transform.mChildren.ToArray()) { Subtree(child.gameObject, list); }
         }
 
-        static List<MonoBehaviour> Behaviours(GameObject go)
+        static List<GameObject> Subtree(GameObject go)
         {
             var objects = new List<GameObject>();
             Subtree(go, objects);
+            return objects;
+        }
+
+        static List<MonoBehaviour> Behaviours(List<GameObject> objects)
+        {
             var list = new List<MonoBehaviour>();
             foreach (var o in objects)
             {
@@ -206,7 +211,7 @@ namespace UnityEngine
         internal static void OnActiveChanged(GameObject go, bool active)
         {
             if (go.mIsAsset || sDefer > 0) { return; }
-            foreach (var mb in Behaviours(go))
+            foreach (var mb in Behaviours(Subtree(go)))
             {
                 if (mb.mDestroyed) { continue; }
                 if (active) { Activate(mb); } else { Deactivate(mb); }
@@ -245,7 +250,7 @@ namespace UnityEngine
             {
                 var root = CloneTree(original, null, map);
                 root.name = original.name + "(Clone)";
-                foreach (var pair in new List<KeyValuePair<object, object>>(map))
+                foreach (var pair in map)
                 {
                     if (pair.Key is Component c && !(c is Transform)) { CopyFields(c, pair.Value, typeof(Component), map); }
                 }
@@ -337,9 +342,8 @@ namespace UnityEngine
             if (obj == null) { return; }
             if (obj is GameObject go)
             {
-                var objects = new List<GameObject>();
-                Subtree(go, objects);
-                var behaviours = Behaviours(go);
+                var objects = Subtree(go);
+                var behaviours = Behaviours(objects);
                 foreach (var mb in behaviours) { Deactivate(mb); }
                 foreach (var mb in behaviours) { if (mb.mAwoken) { Call(mb, "OnDestroy"); } }
                 foreach (var o in objects)
