@@ -212,7 +212,7 @@ public class GameController : MonoBehaviour
 
         if (complete)
         {
-            DataManager.instance.GetDungDropByLevel();
+            DataManager.instance.DropMoney(DataManager.instance.GetDungDropByLevel());
 
             DataManager.instance.SetDungComplete();
         }

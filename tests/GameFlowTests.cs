@@ -79,10 +79,13 @@ public class GameFlowTests : GameTest
         Assert.Null(Find("ObjStart"));
         Assert.Contains("PlayOneShot battle_start", Log.ToString());
         Assert.NotNull(Get<EnemyBase>());
-        for (int i = 0; i < 60 && !Log.ToString().Contains("FinishLevel"); i++) { Type("wait 1"); }
+        for (int i = 0; i < 300 && !Log.ToString().Contains("FinishLevel"); i++) { Type("wait 0.2"); }
         Assert.Contains("[Umeng] FinishLevel 1", Log.ToString());
         Assert.NotNull(Find("ObjSuccess"));
-        Assert.Equal(1000 + 5 * DataManager.instance.GetDropMoneyByLevel(1), Money());
+        // Each kill's drop, then the dungeon's own pay (105 * 1 + 42), saved with the raised level.
+        Assert.Equal(1000 + 5 * DataManager.instance.GetDropMoneyByLevel(1) + 147, Money());
+        Assert.Equal("获得147钱", Text("Toast"));
+        Assert.Contains("\"mMoney\": 1397", PlayerPrefs.GetString("saveData"));
         Assert.Equal(5, Log.ToString().Split("PlayOneShot die_").Length - Log.ToString().Split("PlayOneShot die_white").Length);
         Type("wait 3.1");
         Assert.Null(Find("ObjSuccess"));
