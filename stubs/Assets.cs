@@ -156,7 +156,7 @@ namespace UnityEngine
         public static void SetFloat(string key, float value) { store.floats[key] = value; Save(); }
         public static void SetString(string key, string value) { store.strings[key] = value; Save(); }
 
-        public static void Save() { File.WriteAllText(sPath ?? "", JsonSerializer.Serialize(store)); }
+        public static void Save() { var s = store; File.WriteAllText(sPath, JsonSerializer.Serialize(s)); }
     }
 
     /// <summary>Public fields and nested serializable classes and lists, handed on to System.Text.Json.</summary>
