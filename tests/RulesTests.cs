@@ -199,6 +199,27 @@ public class RulesTests : GameTest
             runner.Stop();
         }
         Assert.False(new TrackRunner { tracks = new[] { track } }.Play(1, TrackRunner.eLoopType.Once));
+
+        // A run that ends rests at the end it reached, on frames that overshoot it.
+        var bend = new TrackData { segments = new[] { SegmentData.GetSegment(new Vector3(1f, 2f, 0f)), SegmentData.GetSegment(new Vector3(10f, 0f, 0f)), SegmentData.GetSegment(new Vector3(0f, 5f, 0f)) } };
+        var arc = SegmentData.GetArc(new Vector3(10f, 10f, 0f));
+        arc.speedControl = eSpeedControl.SpecifiedDuration;
+        arc.duration = 2f;
+        var quarter = new TrackData { segments = new[] { new SegmentData { p2 = new Vector3(-1f, 0f, 0f) }, arc } };
+        var runs = new[]
+        {
+            (bend, 7f, TrackRunner.eLoopType.Once, new Vector3(11f, 7f, 0f)),
+            (bend, 10f, TrackRunner.eLoopType.Back, new Vector3(1f, 2f, 0f)),
+            (quarter, 1f, TrackRunner.eLoopType.Once, new Vector3(10f, 10f, 0f)),
+        };
+        foreach (var (data, speed, loop, end) in runs)
+        {
+            var runner = new TrackRunner { tracks = new[] { data }, speed = speed };
+            Assert.True(runner.Play(0, loop));
+            EngineHost.Run(3f, data == quarter ? 0.3f : 0.1f);
+            Assert.False(runner.isPlaying);
+            Assert.True(Vector3.Distance(end, runner.position) < 0.01f, runner.position.ToString());
+        }
     }
 
     [Fact]

@@ -288,7 +288,7 @@ namespace Zalvinix.Common.TrackDrawer
 					case eSegmentType.Arc:
 						if( !float.IsNaN(mSegmentD2A) )
 						{
-							Quaternion axis = Quaternion.AngleAxis(mSegmentArcAngle * mSegmentProgress, mSegmentArcNormal);
+							Quaternion axis = Quaternion.AngleAxis(mSegmentArcAngle * Mathf.Clamp01(mSegmentProgress), mSegmentArcNormal);
 							newPos = mSegmentArcCenter + axis * mSegmentArcRadius;
 							b_AutoMove = false;
 						}
@@ -386,7 +386,7 @@ namespace Zalvinix.Common.TrackDrawer
 						float delta = distance * mSegmentD2A;
 						mSegmentProgress += delta * mPlayDirection / mSegmentArcAngle;
 						
-						Quaternion axis = Quaternion.AngleAxis(mSegmentArcAngle * mSegmentProgress, mSegmentArcNormal);
+						Quaternion axis = Quaternion.AngleAxis(mSegmentArcAngle * Mathf.Clamp01(mSegmentProgress), mSegmentArcNormal);
 						ApplyPosition(mSegmentArcCenter + axis * mSegmentArcRadius);
 						b_squeezeMove = false;
 					}
@@ -414,7 +414,7 @@ namespace Zalvinix.Common.TrackDrawer
 						else
 						{
 							mSegmentProgress += mPlayDirection * mSegmentDelta;
-							ApplyPosition(p);
+							ApplyPosition(mBezier.getPointAt(Mathf.Clamp01(mSegmentProgress)));
 							break;
 						}
 						
@@ -445,7 +445,7 @@ namespace Zalvinix.Common.TrackDrawer
 					else
 					{						
 						mSegmentProgress += mPlayDirection * mSegmentDelta;
-						ApplyPosition(mP0 + mCurrentSegment.p3 * mSegmentProgress);
+						ApplyPosition(mP0 + mCurrentSegment.p3 * Mathf.Clamp01(mSegmentProgress));
 						break;
 					}
 					
