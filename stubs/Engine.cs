@@ -71,7 +71,7 @@ namespace UnityEngine
             if (sPendingScene != null) { LoadSceneNow(); }
 
             Time.sUnscaledDeltaTime = dt;
-            Time.sDeltaTime = dt * Time.timeScale;
+            Time.sDeltaTime = dt;
             Time.sTime += Time.sDeltaTime;
             RunStarts();
             while (Time.sFixedTime + Time.fixedDeltaTime <= Time.sTime + 1e-5f)
@@ -520,14 +520,12 @@ namespace UnityEngine
         public static float deltaTime { get { return sInFixed ? fixedDeltaTime : sDeltaTime; } }
         public static float unscaledDeltaTime { get { return sUnscaledDeltaTime; } }
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float timeScale { get; set; } = 1f;
 
         internal static void Reset()
         {
             sTime = sFixedTime = sDeltaTime = sUnscaledDeltaTime = 0f;
             sInFixed = false;
             fixedDeltaTime = 0.02f;
-            timeScale = 1f;
         }
     }
 

@@ -184,7 +184,7 @@ namespace UnityEngine
         public GameObject gameObject { get { return mGameObject; } }
         public Transform transform { get { return mGameObject.transform; } }
         public override string name { get { return mGameObject.name; } set { mGameObject.name = value; } }
-        public string tag { get { return mGameObject.tag; } set { mGameObject.tag = value; } }
+        public string tag { get { return mGameObject.tag; } }
 
         public T GetComponent<T>() { return mGameObject.GetComponent<T>(); }
         public T GetComponentInChildren<T>() { return mGameObject.GetComponentInChildren<T>(); }

@@ -2,8 +2,9 @@
  * Stand-ins for the outside services the game calls, which are not rebuilt here:
  * - AndroidJavaClass/AndroidJavaObject: Unity's bridge to the Android activity. The activity
  *   prints each call; a call that names a method to answer is answered on a later frame through
- *   GameObject.Find("AndroidManager").SendMessage, as the native side does: ads and videos report
- *   "true", billing answers PaymentFail (unpaid), sdkQuit answers unityQuit.
+ *   SendMessage on the object the calls name (the name given to sdkInit, or ShowVideo's own second
+ *   argument), as the native side does: ads and videos report "true", billing answers PaymentFail
+ *   (unpaid), sdkQuit answers unityQuit.
  * - UmengSDK: the analytics SDK; it prints each event.
  * - ByteDance.Union ad results: empty classes, enough for the SDK's listener interfaces.
  */
@@ -14,13 +15,18 @@ namespace UnityEngine
 {
     public class AndroidJavaObject
     {
+        static string sReceiver;
+
         public void Call(string methodName, params object[] args)
         {
             Console.WriteLine("[Android] {0}({1})", methodName, string.Join(", ", args));
             switch (methodName)
             {
+                case "sdkInit":
+                    sReceiver = (string)args[0];
+                    break;
                 case "ShowVideo":
-                    Answer((string)args[2], "true");
+                    Answer((string)args[2], "true", (string)args[1]);
                     break;
                 case "ShowVideoAd":
                     Answer((string)args[1], "true");
@@ -43,12 +49,13 @@ namespace UnityEngine
             return default(T);
         }
 
-        static void Answer(string method, string answer)
+        static void Answer(string method, string answer, string receiver = null)
         {
             if (string.IsNullOrEmpty(method)) { return; }
+            receiver = receiver ?? sReceiver;
             EngineHost.Later(() =>
             {
-                var go = GameObject.Find("AndroidManager");
+                var go = GameObject.Find(receiver);
                 if (go != null) { go.SendMessage(method, answer); }
             });
         }
