@@ -109,7 +109,7 @@ public static class Program
         foreach (var go in EngineHost.objects)
         {
             var item = go.GetComponent<AjaxItem>();
-            if (item != null && item.bagIndex == index && go.activeInHierarchy) { return go; }
+            if (item != null && item.bagIndex == index && Visible(go)) { return go; }
         }
         return null;
     }
