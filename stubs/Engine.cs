@@ -70,7 +70,6 @@ namespace UnityEngine
             foreach (var action in later) { action(); }
             if (sPendingScene != null) { LoadSceneNow(); }
 
-            Time.sUnscaledDeltaTime = dt;
             Time.sDeltaTime = dt;
             Time.sTime += Time.sDeltaTime;
             RunStarts();
@@ -513,17 +512,17 @@ namespace UnityEngine
 
     public static class Time
     {
-        internal static float sTime, sFixedTime, sDeltaTime, sUnscaledDeltaTime;
+        internal static float sTime, sFixedTime, sDeltaTime;
         internal static bool sInFixed;
 
         public static float time { get { return sTime; } }
         public static float deltaTime { get { return sInFixed ? fixedDeltaTime : sDeltaTime; } }
-        public static float unscaledDeltaTime { get { return sUnscaledDeltaTime; } }
+        public static float unscaledDeltaTime { get { return sDeltaTime; } }
         public static float fixedDeltaTime { get; set; } = 0.02f;
 
         internal static void Reset()
         {
-            sTime = sFixedTime = sDeltaTime = sUnscaledDeltaTime = 0f;
+            sTime = sFixedTime = sDeltaTime = 0f;
             sInFixed = false;
             fixedDeltaTime = 0.02f;
         }
