@@ -128,7 +128,7 @@ public class DataManager
         UIManager.instance.ShowToast(string.Format("获得{0}知识", StringFormat.instance.GetStringFormatLong(exp)), 1f);
 
         mGameKnoData.curExp += exp;
-        while (mGameKnoData.curExp > mGameKnoData.maxExp)
+        while (mGameKnoData.curExp >= mGameKnoData.maxExp)
         {
             //升级  剩下的经验，重新升级
             mGameKnoData = new GameKnoData(mGameKnoData.level + 1, mGameKnoData.curExp - mGameKnoData.maxExp, mGameKnoData.nextLearnTime);
@@ -340,9 +340,9 @@ public class DataManager
         }
         else if (level <= 40)
         {
-            return (level - 20) * 8000 + 3780;
+            return (level - 20) * 8000 + 20780;
         }
-        return (level - 40) * 2100 + 19780;
+        return (level - 40) * 2100 + 180780;
     }
 
     public long GetCostCostByLevel(int level)

@@ -51,9 +51,9 @@ public class FrameActionController : MonoBehaviour
             return;
         }
 
-        // Past the end, a loop restarts by showing frame 0 at once, while a one-shot calls mCall
-        // once and then returns here every Update without changing the sprite.
-        if(mIndex>=mCurAction._sprites.Count)
+        // Past the end, a loop restarts by showing frame 0 once the last frame's time is up, while a
+        // one-shot calls mCall once and then returns here every Update without changing the sprite.
+        if(mIndex>=mCurAction._sprites.Count && (!mLoop || mCurCalTime <= 0))
         {
             if(mLoop)
             {

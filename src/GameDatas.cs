@@ -94,9 +94,10 @@ public class GameDatas
     public QuestionData GetQuestionRandom()
     {
         // Integer Random.Range excludes its upper bound, so Count + 1 draws ids 1 to 5 of 5 questions;
-        // the lookup expects those ids to exist as keys.
+        // an id that is not a key, as in an empty bank, gives null.
         int index = Random.Range(1, mQuestionData.Count + 1);
-        return mQuestionData[index];
+        mQuestionData.TryGetValue(index, out var data);
+        return data;
     }
 
     /// <summary>
@@ -140,6 +141,7 @@ public class GameDatas
         WWW www = new WWW(filePath);
         yield return www;
         callback( www.text );
+        www.Dispose();
     }
 
     /// <summary>

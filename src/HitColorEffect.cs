@@ -30,9 +30,11 @@ public class HitColorEffect : MonoBehaviour
     public void HitChangeColor()
     {
         mColorTime = 0.2f;
+        if (!isChanging)
+        {
+            mOriColor = mImg.color;
+        }
         isChanging = true;
-
-        mOriColor = mImg.color;
         mImg.color = _changeColor;
     }
 

@@ -62,7 +62,7 @@ namespace UnityEngine
     }
 
     /// <summary>Reads a local file; done on the frame after it is made.</summary>
-    public sealed class WWW
+    public sealed class WWW : IDisposable
     {
         readonly int mFrame = EngineHost.sFrame;
 
@@ -78,6 +78,9 @@ namespace UnityEngine
 
         public string text { get; private set; }
         internal bool isDone { get { return EngineHost.sFrame > mFrame; } }
+
+        /// <summary>The file is read whole when made, so nothing is left to release.</summary>
+        public void Dispose() { }
     }
 
     public class Sprite : Object { }

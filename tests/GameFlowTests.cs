@@ -112,6 +112,7 @@ public class GameFlowTests : GameTest
         Assert.InRange(blood.value, 0.9f, 0.99f);
         Assert.Equal(0.6f, body.color.a);
         Assert.Contains("PlayOneShot die_white", Log.ToString());
+        body.GetComponent<HitColorEffect>().HitChangeColor();
         Type("wait 0.3");
         Assert.Equal(1f, body.color.a);
         Type("wait 16");

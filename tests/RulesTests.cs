@@ -18,7 +18,7 @@ public class RulesTests : GameTest
         data.InitAllData();
         Assert.Equal(new long[] { 30, 500, 3300, 9000, 26000, 86000, 98000, 350000, 406500 },
             new[] { 1, 2, 3, 4, 5, 10, 11, 20, 21 }.Select(data.GetFrameCostByLevel));
-        Assert.Equal(new long[] { 780, 2780, 20780, 11780, 163780, 21880 }, new[] { 10, 11, 20, 21, 40, 41 }.Select(data.GetAutoCostByLevel));
+        Assert.Equal(new long[] { 780, 2780, 20780, 28780, 180780, 182880 }, new[] { 10, 11, 20, 21, 40, 41 }.Select(data.GetAutoCostByLevel));
         Assert.Equal(new long[] { 2000, 4000, 11500, 13500, 31500, 34250 }, new[] { 4, 5, 10, 11, 20, 21 }.Select(data.GetCostCostByLevel));
         Assert.Equal(new[] { 0, 4, 7 }, new[] { 1, 2, 5 }.Select(data.GetDmgAddedByLevel));
         Assert.Equal(new long[] { 0, 390, 3960, 14640 }, new[] { 1, 2, 16, 17 }.Select(data.GetSalaryByLevel));
