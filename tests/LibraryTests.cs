@@ -62,6 +62,17 @@ public class LibraryTests : GameTest
         Assert.Equal((missing, false), finished.Last());
         Assert.False(effects.IsPlaying(missing));
 
+        var mover = new GameObject("Mover").transform;
+        effects.PlayEffect("Hit", mover, EffectManager.eAttachType.Follow);
+        mover.localPosition = new Vector3(0f, 7f, 0f);
+        Type("wait 0.1");
+        Near(new Vector3(0f, 7f, 0f), EngineHost.objects.Last(go => go.name == "Hit(Clone)").transform.position);
+        int orphan = effects.PlayEffect(1f, "Hit", mover, EffectManager.eAttachType.Child, (i, manual) => finished.Add((i, manual)));
+        UnityEngine.Object.Destroy(mover.gameObject);
+        Type("wait 1.1");
+        Assert.False(effects.IsPlaying(orphan));
+        Assert.Equal((orphan, false), finished.Last());
+
         int cleared = effects.PlayEffect("Hit", Vector3.zero);
         effects.ForceClear();
         Assert.False(effects.IsPlaying(cleared));
@@ -104,9 +115,14 @@ public class LibraryTests : GameTest
         hero.hp = 70;
         Assert.Equal(new[] { true, false, true }, rule.changes);
         Assert.Equal(new[] { true }, once.changes);
+        var late = new Rule { statement1 = new ReversePolish("hp"), operation = eCompareOperation.GTE, statement2 = new ReversePolish("50"), removeOnComplete = true };
+        watcher.AddRule(late);
         Assert.True(watcher.DeleteRule(rule));
         hero.hp = 10;
         Assert.Equal(3, rule.changes.Count);
+        hero.hp = 55;
+        hero.hp = 10;
+        Assert.Equal(new[] { false, true }, late.changes);
         watcher.AddRule(rule);
         watcher.Clear();
         hero.hp = 90;

@@ -265,7 +265,7 @@ namespace Zalvinix.Common.Effects
                      return;
                  }
                  FxPlayingData data;
-                 if (mLoadingEffects.TryGetValue(id, out data))
+                 if (mLoadingEffects.TryGetValue(id, out data) && data.Trans != null)
                  {
                      mLoadingEffects.Remove(id);
                      mPlayingEffects.Add(id, data);
@@ -286,12 +286,13 @@ namespace Zalvinix.Common.Effects
                      }
                      else
                      {
-                         data.TimerId = TimerBase<Timer>.Register(delay, ()=> { PlayEffectInternal(id, data); });
+                         data.TimerId = TimerBase<Timer>.Register(delay, ()=> { if (data.Trans != null) { PlayEffectInternal(id, data); } else { StopEffectInternal(id, false, false); } });
                          LocalLog("CreateEffecInstance() 申请播放定时器 id:{0} timerId:{1}, name:{2}", id, data.TimerId, effect);
                      }
                  }
                  else
                  {
+                     StopEffectInternal(id, false, false);
                      mEffectUnloader(obj);
                  }
             });
@@ -307,6 +308,7 @@ namespace Zalvinix.Common.Effects
             ep.id = id;
             if (mOnEffectDestroyed == null) { mOnEffectDestroyed = OnEffectDestroyed; }
             ep.SetDestroyListener(mOnEffectDestroyed);
+            if (data.attach == eAttachType.Follow) { GameUpdater.Add(UpdateFollow); }
 
             data.TimerId = 0;
             float defaultDuration = Math.Abs(ep.duration) < Mathf.Epsilon ? 4.0f : ep.duration;
@@ -359,14 +361,14 @@ namespace Zalvinix.Common.Effects
                 }
             }
 
-            if (cache)
+            if (cache && player.Trans != null)
             {
                 LocalLog("StopEffectInternal() 缓存特效 id:{0} timerID:{1}", id, player.TimerId);
                 player.Trans.parent = mCachedTransformRoot;
                 player.node = null;
                 mCachedEffects.Enqueue(player);
             }
-            else
+            else if (player.Trans != null)
             {
                 LocalLog("StopEffectInternal() 销毁特效 id:{0} timerID:{1}", id, player.TimerId);
                 GameObject.Destroy(player.Trans.gameObject);
@@ -409,6 +411,7 @@ namespace Zalvinix.Common.Effects
             foreach (var id in playingIds)
             {
                 var data = mPlayingEffects[id];
+                mPlayingEffects.Remove(id);
                 TimerBase<Timer>.Unregister(data.TimerId);
                 if (data.Trans != null && !data.Trans.Equals(null))
                 {
@@ -450,6 +453,17 @@ namespace Zalvinix.Common.Effects
         void OnEffectDestroyed(EffectParameters ep)
         {
             StopEffectInternal(ep.id, false, false);
+        }
+
+        void UpdateFollow(float deltaTime)
+        {
+            foreach (var data in mPlayingEffects.Values)
+            {
+                if (data.attach == eAttachType.Follow && data.node != null)
+                {
+                    FlushFxTransform(data);
+                }
+            }
         }
 
         public bool IsPlaying(int id)

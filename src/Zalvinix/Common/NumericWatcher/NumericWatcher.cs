@@ -213,7 +213,7 @@ namespace Zalvinix.Common.NumericWatcher
                 {
                     ruledata.Completed = completed;
                     rule.OnCompleteChanged(completed);
-                    if (rule.removeOnComplete)
+                    if (rule.removeOnComplete && completed)
                     {
                         temp_rules.Add(ruledata);
                     }

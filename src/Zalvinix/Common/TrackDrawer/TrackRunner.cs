@@ -195,7 +195,7 @@ namespace Zalvinix.Common.TrackDrawer
 			}
 			
 			int count = mTrack.segments.Length;
-			if( count <= 0 )
+			if( count <= 1 )
 			{
 				return false;
 			}

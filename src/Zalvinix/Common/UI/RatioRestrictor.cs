@@ -60,11 +60,11 @@ namespace Zalvinix.Common.UI
             // Cleared so the lookups run again and pick up a parent changed since the last enable.
             mRootCanvas = null;
             mRootCanvasScaler = null;
-            Refresh();
             var _canvas = GetRootCanvas();
             var _scaler = GetRootCanvasScaler();
             if (_canvas != null && _scaler != null)
             {
+                Refresh();
                 mPrevPixelRect = _canvas.pixelRect;
                 mPrevResolution = _scaler.referenceResolution;
             }
