@@ -50,7 +50,7 @@ public class BagManager : MonoBehaviour
     }
 
     void Start () {
-        FillGirds();
+        FillGrids();
         RegistEvent();
         FlushAutoTime();
         FlushBuyCost();
@@ -129,7 +129,7 @@ public class BagManager : MonoBehaviour
         ConfirmMannager.instance.ShowSalaryConfirm(mCurSalary, tmpSalaryList.Count);
     }
 
-    void FillGirds()
+    void FillGrids()
     {
         List<int> tmpList = DataManager.instance.GetBagsList();
         for (int i = 0; i < tmpList.Count; i++)
@@ -368,14 +368,14 @@ public class BagManager : MonoBehaviour
     public Vector3 GetPositionByIndex(int index)
     {
         InitPosition();
-        if(index < 0 || index >= mListPostions.Count)
+        if(index < 0 || index >= mListPositions.Count)
         {
             return Vector3.zero;
         }
-        return mListPostions[index];
+        return mListPositions[index];
     }
 
-    List<Vector3> mListPostions;
+    List<Vector3> mListPositions;
 
     private const float SINGLE_AUTO = 0.5f;
 
@@ -436,17 +436,17 @@ public class BagManager : MonoBehaviour
 
     void InitPosition()
     {
-        if(mListPostions != null)
+        if(mListPositions != null)
         {
             return;
         }
-        mListPostions = new List<Vector3>();
+        mListPositions = new List<Vector3>();
         for (int i = 0; i < MAX_NUMB; i++)
         {
             float tmpStartY = 285 - i * 190;//计算行的开始位置
             for (int j = 0; j < MAX_NUMB; j++)
             {
-                mListPostions.Add(new Vector3(-324 + j * 216, tmpStartY, 0));
+                mListPositions.Add(new Vector3(-324 + j * 216, tmpStartY, 0));
             }
         }
     }

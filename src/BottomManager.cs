@@ -39,7 +39,7 @@ public class BottomManager : MonoBehaviour
     }
 
     void Start () {
-        FLushState();
+        FlushState();
     }
 
     void Update()
@@ -47,7 +47,7 @@ public class BottomManager : MonoBehaviour
 
     }
 
-    void FLushState()
+    void FlushState()
     {
         if(_objBagSelected.activeInHierarchy != (curType == bottomType.tBag))
         {
@@ -85,7 +85,7 @@ public class BottomManager : MonoBehaviour
             return;
         }
         mBottomType = bottomType.tBag;
-        FLushState();
+        FlushState();
     }
 
     public void OnClickTeck() {
@@ -94,7 +94,7 @@ public class BottomManager : MonoBehaviour
             return;
         }
         mBottomType = bottomType.tTec;
-        FLushState();
+        FlushState();
     }
 
     public void OnClickSkill() {
@@ -103,7 +103,7 @@ public class BottomManager : MonoBehaviour
             return;
         }
         mBottomType = bottomType.tKno;
-        FLushState();
+        FlushState();
     }
 
     public void OnClickEvent()
@@ -113,7 +113,7 @@ public class BottomManager : MonoBehaviour
             return;
         }
         mBottomType = bottomType.tEvent;
-        FLushState();
+        FlushState();
     }
 
     public void OnClickBuyFrame()

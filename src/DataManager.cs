@@ -17,7 +17,7 @@ public class DataManager
 
     private GameKnoData mGameKnoData;
     private GameTecData mGameTecData;
-    private GameFileData mGameFilData;
+    private GameFileData mGameFileData;
     private string SAVE_PATH = Application.dataPath + "/SaveData.json";
 
     #region GetData
@@ -29,8 +29,8 @@ public class DataManager
 
     private void SetGameDataInfo()
     {
-        mGameKnoData = new GameKnoData(mGameFilData.mKData);
-        mGameTecData = new GameTecData(mGameFilData.mTData);
+        mGameKnoData = new GameKnoData(mGameFileData.mKData);
+        mGameTecData = new GameTecData(mGameFileData.mTData);
     }
 
     public GameTecData GetGameTecData()
@@ -44,42 +44,42 @@ public class DataManager
 
     public long GetMoney()
     {
-        if (mGameFilData != null)
+        if (mGameFileData != null)
         {
-            return mGameFilData.mMoney;
+            return mGameFileData.mMoney;
         }
         return 0;
     }
 
     public int GetDungLevel()
     {
-        if (mGameFilData != null)
+        if (mGameFileData != null)
         {
-            return mGameFilData.mDungLevel;
+            return mGameFileData.mDungLevel;
         }
         return 1;
     }
 
     public List<int> GetBagsList()
     {
-        if (mGameFilData != null)
+        if (mGameFileData != null)
         {
-            return mGameFilData.mBagsLevel;
+            return mGameFileData.mBagsLevel;
         }
         return new List<int>();
     }
     //获取当前背包
     public int GetLevelByIndex(int index)
     {
-        if (mGameFilData == null || mGameFilData.mBagsLevel == null)
+        if (mGameFileData == null || mGameFileData.mBagsLevel == null)
         {
             return 0;
         }
-        if (index < 0 || index >= mGameFilData.mBagsLevel.Count)
+        if (index < 0 || index >= mGameFileData.mBagsLevel.Count)
         {
             return 0;
         }
-        return mGameFilData.mBagsLevel[index];
+        return mGameFileData.mBagsLevel[index];
     }
 
     public long GetEventKno()
@@ -89,7 +89,7 @@ public class DataManager
 
     public long GetEventMoney()
     {
-        return Random.Range(1, 10) + mGameFilData.mDungLevel * 8;
+        return Random.Range(1, 10) + mGameFileData.mDungLevel * 8;
     }
 
     public long GetCurSalary()
@@ -99,12 +99,12 @@ public class DataManager
 
     public long GetSalaryTime()
     {
-        return mGameFilData.mNextSalaryTime;
+        return mGameFileData.mNextSalaryTime;
     }
 
     public List<long> GetSalaryList()
     {
-        return mGameFilData.mSalary;
+        return mGameFileData.mSalary;
     }
     //自动上工的CD
     public int GetCurAutoTime()
@@ -134,24 +134,24 @@ public class DataManager
             mGameKnoData = new GameKnoData(mGameKnoData.level + 1, mGameKnoData.curExp - mGameKnoData.maxExp, mGameKnoData.nextLearnTime);
         }
 
-        mGameFilData.mKData.mKnoLevel = mGameKnoData.level;
-        mGameFilData.mKData.mCurExp = mGameKnoData.curExp;
-        mGameFilData.mKData.mNextLearnTime = mGameKnoData.nextLearnTime;
+        mGameFileData.mKData.mKnoLevel = mGameKnoData.level;
+        mGameFileData.mKData.mCurExp = mGameKnoData.curExp;
+        mGameFileData.mKData.mNextLearnTime = mGameKnoData.nextLearnTime;
         SaveData();
     }
     //减金币
     public bool UseMoney(long my)
     {
-        if (mGameFilData == null)
+        if (mGameFileData == null)
         {
             return false;
         }
-        if (mGameFilData.mMoney < my)
+        if (mGameFileData.mMoney < my)
         {
             UIManager.instance.ShowToast("哇，钱不够了！", 1.2f);
             return false;
         }
-        mGameFilData.mMoney -= my;
+        mGameFileData.mMoney -= my;
 
         GameController.instance.FlushMoneyUI();
         SaveData();
@@ -160,11 +160,11 @@ public class DataManager
     //加金币
     public void DropMoney(long money)
     {
-        if (mGameFilData == null)
+        if (mGameFileData == null)
         {
             return;
         }
-        mGameFilData.mMoney += money;
+        mGameFileData.mMoney += money;
         UIManager.instance.ShowToast(string.Format("获得{0}钱", StringFormat.instance.GetStringFormatLong(money)), 1f);
 
         GameController.instance.FlushMoneyUI();
@@ -174,7 +174,7 @@ public class DataManager
     //设置技术等级
     public void SetUpFrameLevel(int addLv = 1)
     {
-        mGameFilData.mTData.mFrameLevel += addLv;
+        mGameFileData.mTData.mFrameLevel += addLv;
         mGameTecData.frameLevel += addLv;
         mGameTecData.frameCost = GetFrameCostByLevel(mGameTecData.frameLevel);
 
@@ -184,7 +184,7 @@ public class DataManager
     }
     public void SetUpAutoLevel(int addLv = 1)
     {
-        mGameFilData.mTData.mAutoLevel += addLv;
+        mGameFileData.mTData.mAutoLevel += addLv;
         mGameTecData.autoLevel += addLv;
         mGameTecData.autoCost = GetAutoCostByLevel(mGameTecData.autoLevel);
 
@@ -192,7 +192,7 @@ public class DataManager
     }
     public void SetUpCostLevel(int addLv = 1)
     {
-        mGameFilData.mTData.mCostLevel += addLv;
+        mGameFileData.mTData.mCostLevel += addLv;
         mGameTecData.costLevel += addLv;
         mGameTecData.costCost = GetCostCostByLevel(mGameTecData.costLevel);
 
@@ -202,57 +202,57 @@ public class DataManager
     //设置副本通过
     public void SetDungComplete()
     {
-        UmengSDK.Instance.FinishLevel(mGameFilData.mDungLevel);
-        mGameFilData.mDungLevel++;
+        UmengSDK.Instance.FinishLevel(mGameFileData.mDungLevel);
+        mGameFileData.mDungLevel++;
         SaveData();
     }
 
     public void AddAndChangeItem(int index, int level)
     {
-        if (mGameFilData == null || mGameFilData.mBagsLevel == null)
+        if (mGameFileData == null || mGameFileData.mBagsLevel == null)
         {
             return;
         }
-        if (level < 0 || index < 0 || index >= mGameFilData.mBagsLevel.Count)
+        if (level < 0 || index < 0 || index >= mGameFileData.mBagsLevel.Count)
         {
             return;
         }
-        mGameFilData.mBagsLevel[index] = level;
+        mGameFileData.mBagsLevel[index] = level;
         SaveData();
     }
 
     public void AddSalary()
     {
-        mGameFilData.mSalary.Add(mGameKnoData.salary);
-        var nextTime = mGameFilData.mNextSalaryTime;
+        mGameFileData.mSalary.Add(mGameKnoData.salary);
+        var nextTime = mGameFileData.mNextSalaryTime;
         if (nextTime == 0)
         {
             nextTime = GameController.instance.GetTimeNow();
         }
-        mGameFilData.mNextSalaryTime = nextTime + 3600;
+        mGameFileData.mNextSalaryTime = nextTime + 3600;
         BagManager.instance.FlushSalary();
         SaveData();
     }
 
     public void ClearAllSalary()
     {
-        mGameFilData.mSalary.Clear();
+        mGameFileData.mSalary.Clear();
         BagManager.instance.FlushSalary();
         SaveData();
     }
 
     private void SaveData()
     {
-        if (mGameFilData == null)
+        if (mGameFileData == null)
         {
             return;
         }
-        mGameFilData.mTData.mFrameLevel = mGameTecData.frameLevel;
-        mGameFilData.mTData.mAutoLevel = mGameTecData.autoLevel;
-        mGameFilData.mTData.mCostLevel = mGameTecData.costLevel;
+        mGameFileData.mTData.mFrameLevel = mGameTecData.frameLevel;
+        mGameFileData.mTData.mAutoLevel = mGameTecData.autoLevel;
+        mGameFileData.mTData.mCostLevel = mGameTecData.costLevel;
         try
         {
-            string json = JsonUtility.ToJson(mGameFilData, true);
+            string json = JsonUtility.ToJson(mGameFileData, true);
             PlayerPrefs.SetString("saveData", json);
         }
         catch (System.Exception e)
@@ -267,11 +267,11 @@ public class DataManager
     {
         if (!PlayerPrefs.HasKey("saveData"))
         {
-            mGameFilData = InitFileData();
+            mGameFileData = InitFileData();
             return;
         }
         string jsonStr = PlayerPrefs.GetString("saveData");
-        mGameFilData = JsonUtility.FromJson<GameFileData>(jsonStr);
+        mGameFileData = JsonUtility.FromJson<GameFileData>(jsonStr);
     }
 
     private GameFileData InitFileData()

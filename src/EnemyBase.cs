@@ -37,7 +37,7 @@ public class EnemyBase : MonoBehaviour
     /// Reciprocal of the starting infection time, so the bar shows remaining over starting time: 10
     /// s gives 0.1, and 6 s left fills the bar to 0.6.
     /// </summary>
-    private float infectParma;
+    private float infectParam;
     private float bloodParam;
 
     protected Action mShowCall;
@@ -79,7 +79,7 @@ public class EnemyBase : MonoBehaviour
         }
         infectTime -= Time.fixedDeltaTime;
 
-        _barInfect.value = infectParma * infectTime;
+        _barInfect.value = infectParam * infectTime;
 
         // Reporting false ends the whole dungeon as failed, which switches the state away from
         // battle for every enemy.
@@ -114,7 +114,7 @@ public class EnemyBase : MonoBehaviour
 
         dropMoney = DataManager.instance.GetDropMoneyByLevel(tmpLevel);
 
-        infectParma = this.infectTime == 0f ? 0f : 1f / this.infectTime;
+        infectParam = this.infectTime == 0f ? 0f : 1f / this.infectTime;
 
         curState = enemyState.activity;
         FlushBloodProgress();
