@@ -146,7 +146,7 @@ public class BagManager : MonoBehaviour
                 if(temLevel > maxLevel)
                 {
                     mMaxLevel = temLevel;
-                    GameController.instance.FlushMaxAJax();
+                    GameController.instance.FlushMaxAjax();
                 }
                 mDicGrids[tmpIndex] = item;
             });
@@ -180,7 +180,7 @@ public class BagManager : MonoBehaviour
         if(level > maxLevel)
         {
             mMaxLevel = level;
-            GameController.instance.FlushMaxAJax();
+            GameController.instance.FlushMaxAjax();
         }
         DataManager.instance.AddAndChangeItem(index, level);
          FlushGridUIByIndex(index);

@@ -69,7 +69,7 @@ public class EnemyBase : MonoBehaviour
 
     private void FlushInfectTime()
     {
-        if(GameController.instance.curBarState != battleState.battle)
+        if(GameController.instance.curBattleState != battleState.battle)
         {
             return;
         }
@@ -125,7 +125,7 @@ public class EnemyBase : MonoBehaviour
 
     public void Damage(long dmg)
     {
-        if (GameController.instance.curBarState != battleState.battle)
+        if (GameController.instance.curBattleState != battleState.battle)
         {
             return;
         }

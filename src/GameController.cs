@@ -3,7 +3,7 @@
  * items and UI. EnterDung resets the scene and the counter and shows the first enemy. LoadEnemy
  * spawns a random enemy in enemyShow state, and that enemy's entry callback switches the state to
  * battle. A kill calls BattleResult, which either scrolls the scene for two seconds and loads the
- * next enemy or ends the dungeon. curBarState gates damage and the infection timers in EnemyBase.
+ * next enemy or ends the dungeon. curBattleState gates damage and the infection timers in EnemyBase.
  */
 using UnityEngine;
 using UnityEngine.UI;
@@ -31,7 +31,7 @@ public class GameController : MonoBehaviour
 
     public const int EnemyCount = 5;
     public static GameController instance;
-    public battleState curBarState
+    public battleState curBattleState
     { get; private set; }
 
     private int mLastCount = 0;
@@ -56,7 +56,7 @@ public class GameController : MonoBehaviour
         );
         FlushMoneyUI();
         FlushDungUI();
-        FlushMaxAJax();
+        FlushMaxAjax();
     }
 
     // Update is called once per frame
@@ -70,7 +70,7 @@ public class GameController : MonoBehaviour
         return _boomRoot;
     }
 
-    public Transform GetEmemyRoot()
+    public Transform GetEnemyRoot()
     {
         return _enemyRoot;
     }
@@ -86,7 +86,7 @@ public class GameController : MonoBehaviour
         _txtDung.text = string.Format("第{0}关", DataManager.instance.GetDungLevel());
     }
 
-    public void FlushMaxAJax()
+    public void FlushMaxAjax()
     {
         // Shows 1 when no BagManager exists yet.
         _txtAjax.text = string.Format("{0}级", BagManager.instance == null ? 1 : BagManager.instance.maxLevel);
@@ -145,7 +145,7 @@ public class GameController : MonoBehaviour
 
     public void EnterBattle()
     {
-        curBarState = battleState.battle;
+        curBattleState = battleState.battle;
     }
 
     public void BattleResult(bool complete)
@@ -154,7 +154,7 @@ public class GameController : MonoBehaviour
         {
             if (GetNextEnemy() == (int)battleResult.next)
             {
-                curBarState = battleState.move;
+                curBattleState = battleState.move;
                 MoveScene();
             }
             else
@@ -170,7 +170,7 @@ public class GameController : MonoBehaviour
 
     public void LoadEnemy()
     {
-        curBarState = battleState.enemyShow;
+        curBattleState = battleState.enemyShow;
         // Integer Random.Range excludes 8, so it picks a prefab from Enemy1 to Enemy7.
         int tmpIndex = Random.Range(1, 8);
         ResourceLoadManager.instance.GetEnemy("Prefab/Enemy/Enemy" + tmpIndex, go =>
@@ -184,7 +184,7 @@ public class GameController : MonoBehaviour
             // runs 0.2, 0.4, 0.6, 0.8, then 1.0 as mLastCount goes from 4 to 0.
             go.GetComponent<EnemyBase>().InitEnemyData(()=>
             {
-                curBarState = battleState.battle;
+                curBattleState = battleState.battle;
             },0.2f * (EnemyCount - mLastCount));
         }
         );
@@ -208,7 +208,7 @@ public class GameController : MonoBehaviour
     private void DungResult(bool complete)
     {
         // End state stops the infection timers and Damage.
-        curBarState = battleState.end;
+        curBattleState = battleState.end;
 
         if (complete)
         {

@@ -32,7 +32,7 @@ public class Player : MonoBehaviour
 
     private void CheckShoot()
     {
-        if (GameController.instance.curBarState != battleState.battle)
+        if (GameController.instance.curBattleState != battleState.battle)
         {
             return;
         }
@@ -53,7 +53,7 @@ public class Player : MonoBehaviour
 
     private void CheckMove()
     {
-        bool flag = GameController.instance.curBarState == battleState.move;
+        bool flag = GameController.instance.curBattleState == battleState.move;
         if (flag == isMoving)
         {
             return;
@@ -72,7 +72,7 @@ public class Player : MonoBehaviour
 
     private void ShootAjax()
     {
-        if (GameController.instance.curBarState != battleState.battle)
+        if (GameController.instance.curBattleState != battleState.battle)
         {
             return;
         }

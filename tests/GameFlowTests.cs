@@ -100,10 +100,10 @@ public class GameFlowTests : GameTest
         ToBattle();
         for (int i = 0; i < 150 && Get<EnemyBase>() == null; i++) { EngineHost.Frame(); }
         var enemy = Get<EnemyBase>();
-        Assert.Equal(battleState.enemyShow, GameController.instance.curBarState);
+        Assert.Equal(battleState.enemyShow, GameController.instance.curBattleState);
         Assert.Null(Find("BarBlood"));
         Type("wait 0.9");
-        Assert.Equal(battleState.battle, GameController.instance.curBarState);
+        Assert.Equal(battleState.battle, GameController.instance.curBattleState);
         Assert.NotNull(Find("BarBlood"));
         var blood = enemy.transform.GetChild(1).GetComponent<ProgressBar>();
         var body = enemy.transform.GetChild(0).GetComponent<UnityEngine.UI.Image>();
