@@ -22,7 +22,7 @@ public class BagManager : MonoBehaviour
     private Text _txtSalary;
     
 
-    const int MAX_BAG_GRID = 16;
+    public const int MAX_BAG_GRID = 16;
 
     private Dictionary<int, AjaxItem> mDicGrids = new Dictionary<int, AjaxItem>();
     public static BagManager instance;

@@ -280,7 +280,7 @@ public class DataManager
         fileData.mMoney = 1000;
         fileData.mDungLevel = 1;
         fileData.mBagsLevel = new List<int>();
-        for (int i = 0; i < 16; i++)
+        for (int i = 0; i < BagManager.MAX_BAG_GRID; i++)
         {
             fileData.mBagsLevel.Add(0);
         }
@@ -481,7 +481,7 @@ public class DataManager
         while(lv > 30)
         {
             lv -= 30;
-            angle = angle - -45f;
+            angle += 45f;
         }
         return "Texture/Frame/f_" + lv.ToString();
     }

@@ -110,10 +110,9 @@ public class GameController : MonoBehaviour
     public long GetTimeNow()
     {
         System.DateTime staTime = new System.DateTime(1970, 1, 1);
-        // Seconds since 1970 by the local clock: a tick is 100 ns, so dividing by 10,000,000 gives
-        // seconds.
+        // Seconds since 1970 by the local clock.
         System.TimeSpan tmp = System.DateTime.Parse(System.DateTime.Now.ToString()) - staTime;
-        return (long)tmp.Ticks / (long)10000000;
+        return tmp.Ticks / System.TimeSpan.TicksPerSecond;
     }
 
     public string GetTimeFormat(long time, string format)
