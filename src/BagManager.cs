@@ -141,11 +141,11 @@ public class BagManager : MonoBehaviour
                 go.transform.localPosition = GetPositionByIndex(tmpIndex);
                 go.transform.localRotation = Quaternion.identity;
                 AjaxItem item = go.GetComponent<AjaxItem>();
-                var temLevel = tmpList[tmpIndex];
-                item.SetAjaxInfo(temLevel,tmpIndex);
-                if(temLevel > maxLevel)
+                var tmpLevel = tmpList[tmpIndex];
+                item.SetAjaxInfo(tmpLevel,tmpIndex);
+                if(tmpLevel > maxLevel)
                 {
-                    mMaxLevel = temLevel;
+                    mMaxLevel = tmpLevel;
                     GameController.instance.FlushMaxAjax();
                 }
                 mDicGrids[tmpIndex] = item;
@@ -159,13 +159,12 @@ public class BagManager : MonoBehaviour
         DataManager.GameTecData tecData = DataManager.instance.GetGameTecData();
         for (int i = 0; i < MAX_BAG_GRID; i++)
         {
-            int index = i;
             AjaxItem item = mDicGrids[i];
             if(item != null && item.itemLevel != 0)
             {
                 if(item.itemLevel < tecData.frameLevel)
                 {
-                    AddGridItem(index, tecData.frameLevel);
+                    AddGridItem(i, tecData.frameLevel);
                 }                
             }
         }

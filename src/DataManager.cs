@@ -140,18 +140,18 @@ public class DataManager
         SaveData();
     }
     //减金币
-    public bool UseMoney(long my)
+    public bool UseMoney(long money)
     {
         if (mGameFileData == null)
         {
             return false;
         }
-        if (mGameFileData.mMoney < my)
+        if (mGameFileData.mMoney < money)
         {
             UIManager.instance.ShowToast("哇，钱不够了！", 1.2f);
             return false;
         }
-        mGameFileData.mMoney -= my;
+        mGameFileData.mMoney -= money;
 
         GameController.instance.FlushMoneyUI();
         SaveData();

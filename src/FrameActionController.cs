@@ -96,18 +96,18 @@ public class FrameActionController : MonoBehaviour
             return;
         }
 
-        for(int loop1=0,loop2 = _frameActions.Length;loop1 <loop2; ++loop1)
+        for(int i=0,count = _frameActions.Length;i <count; ++i)
         {
-            if(_frameActions[loop1]==null)
+            if(_frameActions[i]==null)
             {
                 continue;
             }
 
             // mCurCalTime is not reset, so the new action's first frame waits for any time left on
             // the previous frame; an unknown name leaves the current action playing.
-            if(_frameActions[loop1]._actionName== actName)
+            if(_frameActions[i]._actionName== actName)
             {
-                mCurAction = _frameActions[loop1];
+                mCurAction = _frameActions[i];
                 mLoop = loop;
                 mCall = act;
                 mIndex = 0;

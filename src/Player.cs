@@ -53,12 +53,12 @@ public class Player : MonoBehaviour
 
     private void CheckMove()
     {
-        bool flag = GameController.instance.curBattleState == battleState.move;
-        if (flag == isMoving)
+        bool moving = GameController.instance.curBattleState == battleState.move;
+        if (moving == isMoving)
         {
             return;
         }
-        isMoving = flag;
+        isMoving = moving;
         if (isMoving)
         {
             _actCtl.PlayAction("move", true, null);

@@ -14,7 +14,7 @@ public class TypewriterEffect : MonoBehaviour
     private Text myText;
 
     private int currentPos;
-    private TweenComponent _tweenAlpha;
+    private TweenComponent mTweenAlpha;
 
     private System.Action mFinished;
     void Start()
@@ -25,7 +25,7 @@ public class TypewriterEffect : MonoBehaviour
         words = myText.text;
         myText.text = "";
 
-        _tweenAlpha = transform.GetComponent<TweenComponent>();
+        mTweenAlpha = transform.GetComponent<TweenComponent>();
     }
 
     void Update()
@@ -69,7 +69,7 @@ public class TypewriterEffect : MonoBehaviour
     {
         isActive = false;
         Debug.Log(" ------------------- ");
-        _tweenAlpha.PlayTween(0, () => {
+        mTweenAlpha.PlayTween(0, () => {
             mFinished?.Invoke();
             timer = 0;
             currentPos = 0;

@@ -568,8 +568,8 @@ namespace Zalvinix.Common.TrackDrawer
 			{
 				case eSegmentType.Arc:
 					Vector3 center;
-					Vector3 height;
-					if( mTrack.GetArcData(mCurrentSegmentIndex, out center, out mSegmentArcNormal, out mSegmentArcAngle, out height) )
+					Vector3 outDir;
+					if( mTrack.GetArcData(mCurrentSegmentIndex, out center, out mSegmentArcNormal, out mSegmentArcAngle, out outDir) )
 					{
 						// The center comes relative to the segment start, the radius vector points
 						// from the center back to the start, and an arc of θ degrees has length

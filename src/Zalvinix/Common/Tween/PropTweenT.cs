@@ -62,7 +62,7 @@ namespace Zalvinix.Common.Tween
             if (mState == ePropTweenState.SpeedControl)
             {
                 T val;
-                bool arrived = SpeedEnvaluate(value, mBackward ? from : to, mSpeed * deltaTime, out val);
+                bool arrived = SpeedEvaluate(value, mBackward ? from : to, mSpeed * deltaTime, out val);
                 value = val;
                 if (arrived && EndLeg())
                 {
@@ -111,7 +111,7 @@ namespace Zalvinix.Common.Tween
             return 0f;
         }
 
-        protected virtual bool SpeedEnvaluate(T current, T to, float delta, out T val)
+        protected virtual bool SpeedEvaluate(T current, T to, float delta, out T val)
         {
             float distance = GetDistance(current, to);
             if (distance <= delta)

@@ -9,14 +9,14 @@ namespace Zalvinix.Common.Tween
     {
         protected override float GetDistance(Vector3 from, Vector3 to) => Vector3.Distance(from, to);
         protected override Vector3 Lerp(Vector3 from, Vector3 to, float t) => (to - from) * t + from;
-        protected override bool SpeedEnvaluate(Vector3 current, Vector3 to, float delta, out Vector3 val)
+        protected override bool SpeedEvaluate(Vector3 current, Vector3 to, float delta, out Vector3 val)
         {
             // Steps delta toward the target; from 0 to 1 with delta 1.5 the dot is -0.5, so it
             // snaps and reports arrival.
-            var _to = (to - current).normalized;
-            val = current + (_to * delta);
-            var _dot = Vector3.Dot(to - val, _to);
-            if (_dot <= 0)
+            var dir = (to - current).normalized;
+            val = current + (dir * delta);
+            var dot = Vector3.Dot(to - val, dir);
+            if (dot <= 0)
             {
                 val = to; return true;
             }
