@@ -5,7 +5,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The game's jobs, from the first scene on, through the example host.</summary>
+/// <summary>What the game does, from the first scene on, through the example host.</summary>
 public class GameFlowTests : GameTest
 {
     static void Save(long money, int dungeon, int knoLevel = 1, long nextSalaryTime = 0)

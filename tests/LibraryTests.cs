@@ -12,7 +12,7 @@ using Zalvinix.Common.TrackDrawer;
 using Zalvinix.Common.Tween;
 using Zalvinix.Common.UI;
 
-/// <summary>The library's and the bridge's jobs, through their public calls.</summary>
+/// <summary>What the library and the bridge do, through their public calls.</summary>
 public class LibraryTests : GameTest
 {
     static void Near(Vector3 expected, Vector3 actual, float tolerance = 0.05f)

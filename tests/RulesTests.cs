@@ -8,7 +8,7 @@ using Zalvinix.Common.NumericWatcher;
 using Zalvinix.Common.TrackDrawer;
 using Zalvinix.Common.Tween;
 
-/// <summary>The rules, branches and error paths the jobs rest on.</summary>
+/// <summary>The rules, branches and error paths the game and its library rest on.</summary>
 public class RulesTests : GameTest
 {
     [Fact]
